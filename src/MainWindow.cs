@@ -177,6 +177,7 @@ namespace PhotoMemory
 
 			_inGame = false;
 			_lastCardPairId = -1;
+			_firstFlippedCard = null;
 			_mistakes = 0;
 			TimeProgressBar.Value = 100;
 			_gameOver = false;
@@ -240,7 +241,10 @@ namespace PhotoMemory
 
 				_secondFlippedCard = null;
 				_firstFlippedCard = null;
-				TimeProgressBar.Value = Math.Max(TimeProgressBar.Value - 2, TimeProgressBar.Minimum);
+				if (!_practiceMode)
+				{
+					TimeProgressBar.Value = Math.Max(TimeProgressBar.Value - 2, TimeProgressBar.Minimum);
+				}
 			}
 		}
 
@@ -279,7 +283,7 @@ namespace PhotoMemory
 					else
 					{
 						// A mismatch keeps both faces up until the card timer ticks; that tick
-						// hides them and costs 2 more time points.
+						// hides them and, outside practice, costs 2 more time points.
 						_cardTimer.Start();
 						if (!_practiceMode)
 						{
