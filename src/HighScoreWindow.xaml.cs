@@ -1,8 +1,6 @@
 using System.Collections.Generic;
-using System.Windows;
-using System.Windows.Controls;
-
 using System.Linq;
+using System.Windows;
 
 namespace PhotoMemory;
 

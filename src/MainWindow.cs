@@ -1,7 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;
-using System.Windows.Controls.Primitives;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
@@ -23,8 +23,8 @@ namespace PhotoMemory
 		private readonly BitmapImage[] _faceImages = new BitmapImage[PairCount];
 		private readonly BitmapImage _backsideImage;
 		private readonly Random _random = new();
-		private readonly System.Collections.Generic.List<Image> _cards = new();
-		private readonly System.Collections.Generic.HashSet<int> _matchedPairs = new();
+		private readonly List<Image> _cards = new();
+		private readonly HashSet<int> _matchedPairs = new();
 
 		private bool _inGame;
 		private bool _gameOver = true;
