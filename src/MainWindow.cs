@@ -51,7 +51,7 @@ namespace PhotoMemory
 
 			BuildCards();
 
-			Loaded += (_, _) => UpdateCheck.CheckAtStartupAsync(this, "Photo Memory", CurrentVersion, PhotoMemorySettings.Load().LastUpdateCheck, SaveLastUpdateCheck);
+			Loaded += (_, _) => UpdateCheck.CheckAtStartupAsync(this, App.Title, CurrentVersion, PhotoMemorySettings.Load().LastUpdateCheck, SaveLastUpdateCheck);
 
 			_gameTimer.Tick += GameTimer_Tick;
 			_cardTimer.Tick += CardTimer_Tick;
@@ -116,13 +116,13 @@ namespace PhotoMemory
 			settings.Save();
 		}
 
-		private void WebsiteMenuItem_Click(object sender, RoutedEventArgs e) => HyperlinkUtilities.OpenLink(AppWebsite.SoftwarePageUrl("Photo Memory"));
+		private void WebsiteMenuItem_Click(object sender, RoutedEventArgs e) => HyperlinkUtilities.OpenLink(AppWebsite.SoftwarePageUrl(App.Title));
 
-		private async void CheckForUpdatesMenuItem_Click(object sender, RoutedEventArgs e) => await UpdateCheck.CheckNowAsync(this, "Photo Memory", CurrentVersion, SaveLastUpdateCheck);
+		private async void CheckForUpdatesMenuItem_Click(object sender, RoutedEventArgs e) => await UpdateCheck.CheckNowAsync(this, App.Title, CurrentVersion, SaveLastUpdateCheck);
 
 		private void AboutMenuItem_Click(object sender, RoutedEventArgs e)
 		{
-			var about = new AboutWindow("Photo Memory", CurrentVersion, 2001)
+			var about = new AboutWindow(App.Title, CurrentVersion, 2001)
 			{
 				Owner = this
 			};
@@ -210,7 +210,7 @@ namespace PhotoMemory
 					_gameTimer.Stop();
 					_cardTimer.Stop();
 					_gameOver = true;
-					MessageBox.Show(" G a m e   o v e r ! ", "Photo Memory", MessageBoxButton.OK, MessageBoxImage.Information);
+					MessageBox.Show(" G a m e   o v e r ! ", App.Title, MessageBoxButton.OK, MessageBoxImage.Information);
 
 					// Only games begun from level 5 or 10 set this; starting at level 1 gives no
 					// bonus.
@@ -219,7 +219,7 @@ namespace PhotoMemory
 						// The start level counts as a percentage bonus: starting at level 5 with
 						// 240 points adds 12, for 252 in total.
 						var bonus = (int)Math.Round(_startLevelBonusPercent * (_points / 100.0));
-						MessageBox.Show($"Start niveau bonus {_startLevelBonusPercent}%\n\nPunten : {_points}\nBonus : {bonus}\nTotaal : {_points + bonus}", "Photo Memory", MessageBoxButton.OK, MessageBoxImage.Information);
+						MessageBox.Show($"Start niveau bonus {_startLevelBonusPercent}%\n\nPunten : {_points}\nBonus : {bonus}\nTotaal : {_points + bonus}", App.Title, MessageBoxButton.OK, MessageBoxImage.Information);
 						_points += bonus;
 					}
 				}
@@ -325,7 +325,7 @@ namespace PhotoMemory
 					// After a level-up the memorising pause shrinks with level: level 2 gives 3500
 					// ms, level 10 gives 2300 ms.
 					_gameTimer.Interval = TimeSpan.FromMilliseconds((3000 / _level) + 2000);
-					MessageBox.Show($"Je gaat nu naar niveau {_level}", "Photo Memory", MessageBoxButton.OK, MessageBoxImage.Information);
+					MessageBox.Show($"Je gaat nu naar niveau {_level}", App.Title, MessageBoxButton.OK, MessageBoxImage.Information);
 					BeginGame();
 					RefreshStatus();
 				}
